@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Aspose.Words;
-using Aspose.Words.Tables;
 using Aspose.Pdf;
 using Aspose.Slides;
 using Aspose.Slides.Export;
@@ -133,18 +132,20 @@ namespace AsposeTools
                     System.GC.Collect();
                     System.GC.SuppressFinalize(this);
                 }
-                FileStream fsTemp = new FileStream(outFile, FileMode.Create, FileAccess.ReadWrite);
-                if (outFile.ToLower().EndsWith(".doc") || outFile.ToLower().EndsWith(".wps"))
+                using (FileStream fsTemp = new FileStream(outFile, FileMode.Create, FileAccess.ReadWrite))
                 {
-                    wordDocument.Save(fsTemp, Aspose.Words.SaveFormat.Doc);
+                    if (outFile.ToLower().EndsWith(".doc") || outFile.ToLower().EndsWith(".wps"))
+                    {
+                        wordDocument.Save(fsTemp, Aspose.Words.SaveFormat.Doc);
+                    }
+                    else
+                    {
+                        wordDocument.Save(fsTemp, Aspose.Words.SaveFormat.Docx);
+                    }
+                    fsTemp.Flush();
+                    fsTemp.Close();
+                    fsTemp.Dispose();
                 }
-                else
-                {
-                    wordDocument.Save(fsTemp, Aspose.Words.SaveFormat.Docx);
-                }
-                fsTemp.Flush();
-                fsTemp.Close();
-                fsTemp.Dispose();
 
                 doc.FreeMemory();
                 doc.Dispose();

@@ -52,7 +52,7 @@ namespace AsposeTools
                     //单页码
                     if (arrTemp[i].Contains("-") == false && int.TryParse(arrTemp[i].Trim(), out page))
                     {
-                        if ((count == -1 || page <= count))
+                        if (page > 0 && (count == -1 || page <= count))
                         {
                             listResult.Add(page);
                         }

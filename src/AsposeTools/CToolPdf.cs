@@ -10,8 +10,7 @@ using Aspose.Pdf.Text;
 using System.Diagnostics;
 using Aspose.Pdf.Facades;
 using Aspose.Pdf.Optimization;
-using Aspose.Pdf.Forms;
-using Aspose.Pdf.Operators;
+using AsposeTools;
 
 class CToolPdf
 {

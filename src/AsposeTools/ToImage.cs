@@ -3,6 +3,7 @@ using Aspose.Pdf.Devices;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using AsposeTools;
 
 class ToImage
 {

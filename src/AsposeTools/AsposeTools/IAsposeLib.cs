@@ -18,4 +18,13 @@ namespace AsposeTools
         [DispId(4)]
         int FileToPdf(string files, string outFile, string pageRange);
     }
+
+    /// <summary>
+    /// CAsTools 的 COM 事件接口（目前没有事件）
+    /// </summary>
+    [Guid("5d3c2a8e-7f41-4b6e-9c0d-2e8a61f4b7c3")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface IAsposeLibEvents
+    {
+    }
 }
