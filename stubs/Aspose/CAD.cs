@@ -202,10 +202,11 @@ namespace Aspose.CAD.FileFormats.Cad
                 return;
             }
             double margin = Math.Min(raster.PageWidth, raster.PageHeight) * 0.05;
-            double scale = Math.Min((raster.PageWidth - 2 * margin) / Math.Max(xs.Max() - xs.Min(), 1e-9), (raster.PageHeight - 2 * margin) / Math.Max(ys.Max() - ys.Min(), 1e-9));
-            double left = (raster.PageWidth - (xs.Max() - xs.Min()) * scale) / 2, top = (raster.PageHeight - (ys.Max() - ys.Min()) * scale) / 2;
-            Func<double, double> X = x => left + (x - xs.Min()) * scale;
-            Func<double, double> Y = y => raster.PageHeight - top - (y - ys.Min()) * scale;
+            double minX = xs.Min(), minY = ys.Min(), spanX = xs.Max() - minX, spanY = ys.Max() - minY;
+            double scale = Math.Min((raster.PageWidth - 2 * margin) / Math.Max(spanX, 1e-9), (raster.PageHeight - 2 * margin) / Math.Max(spanY, 1e-9));
+            double left = (raster.PageWidth - spanX * scale) / 2, top = (raster.PageHeight - spanY * scale) / 2;
+            Func<double, double> X = x => left + (x - minX) * scale;
+            Func<double, double> Y = y => raster.PageHeight - top - (y - minY) * scale;
             var contrast = back.R * 299 + back.G * 587 + back.B * 114 < 128000 ? System.Drawing.Color.White : System.Drawing.Color.Black;
             foreach (Entity e in entities)
             {

@@ -146,7 +146,8 @@ namespace Aspose.Cells
             {
                 Page page = pdf.Pages.Add();
                 double x = TextLayout.Margin;
-                for (int c = 0; c < sheet.Rows.Select(row => row.Count).DefaultIfEmpty(0).Max(); c++)
+                int columns = sheet.Rows.Select(row => row.Count).DefaultIfEmpty(0).Max();
+                for (int c = 0; c < columns; c++)
                 {
                     double width = 0;
                     for (int r = 0; r < sheet.Rows.Count; r++)

@@ -90,6 +90,7 @@ namespace Aspose.Pdf
     {
         internal const double Margin = 72, FontSize = 12, LineHeight = 16, A4Width = 595, A4Height = 842;
         static XGraphics measure;
+        static XFont measureFont;
 
         internal static XFont Font(double size = FontSize)
         {
@@ -97,8 +98,15 @@ namespace Aspose.Pdf
             return new XFont(FontResolver.FamilyName, size);
         }
 
-        internal static double Width(string text) =>
-            (measure ?? (measure = XGraphics.CreateMeasureContext(new XSize(A4Width, A4Height), XGraphicsUnit.Point, XPageDirection.Downwards))).MeasureString(text, Font()).Width;
+        internal static double Width(string text)
+        {
+            if (measure == null)
+            {
+                measure = XGraphics.CreateMeasureContext(new XSize(A4Width, A4Height), XGraphicsUnit.Point, XPageDirection.Downwards);
+                measureFont = Font();
+            }
+            return measure.MeasureString(text, measureFont).Width;
+        }
 
         internal static int LinesPerPage(double height) => (int)((height - 2 * Margin) / LineHeight);
 
@@ -111,12 +119,17 @@ namespace Aspose.Pdf
             foreach (string paragraph in text.Replace("\r\n", "\n").Split('\n'))
             {
                 string line = paragraph;
-                while (Width(line) > width)
+                while (true)
                 {
-                    int end = line.Length - 1;
-                    while (end > 1 && Width(line.Substring(0, end)) > width)
+                    // 从头往后找放得下的最长前缀（至少一个字）
+                    int end = 1;
+                    while (end < line.Length && Width(line.Substring(0, end + 1)) <= width)
                     {
-                        end--;
+                        end++;
+                    }
+                    if (end >= line.Length)
+                    {
+                        break;
                     }
                     int space = line.LastIndexOf(' ', end - 1);
                     int cut = space > 0 ? space + 1 : end;
@@ -186,6 +199,10 @@ namespace Aspose.Pdf
     {
         internal PdfDocument Pdf;
         internal string Password = "";
+        /// <summary>
+        /// 最近一次保存的结果与它的导入副本，文档一有变化就作废
+        /// </summary>
+        byte[] saved;
         PdfDocument importSource;
 
         public PageCollection Pages { get; }
@@ -230,18 +247,22 @@ namespace Aspose.Pdf
         /// <summary>
         /// 文档有了变化，供导入页面的副本作废
         /// </summary>
-        internal void Changed() => importSource = null;
+        internal void Changed()
+        {
+            saved = null;
+            importSource = null;
+        }
 
         /// <summary>
         /// PDFsharp 只能从以导入方式打开的文档复制页面：取本文档当前内容的导入副本
         /// </summary>
         internal PdfDocument ImportSource()
         {
-            if (importSource == null)
+            if (saved == null)
             {
                 Save(new MemoryStream());
             }
-            return importSource;
+            return importSource ?? (importSource = PdfReader.Open(new MemoryStream(saved), Password, PdfDocumentOpenMode.Import));
         }
 
         public void Save(string path)
@@ -267,7 +288,8 @@ namespace Aspose.Pdf
             {
                 Pages.List[i].PdfPage = Pdf.Pages[i];
             }
-            importSource = PdfReader.Open(new MemoryStream(data), Password, PdfDocumentOpenMode.Import);
+            saved = data;
+            importSource = null;
         }
 
         /// <summary>

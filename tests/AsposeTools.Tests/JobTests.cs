@@ -30,21 +30,32 @@ namespace AsposeTools.Tests
         static string Sample(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples", name);
 
         /// <summary>
-        /// 运行一条命令，返回退出码与控制台输出
+        /// 执行 action，返回它写到控制台的内容
         /// </summary>
-        static (int code, string output) Run(params string[] args)
+        static string Output(Action action)
         {
             TextWriter console = Console.Out;
             var output = new StringWriter();
             Console.SetOut(output);
             try
             {
-                return (Program.Main(args), output.ToString());
+                action();
             }
             finally
             {
                 Console.SetOut(console);
             }
+            return output.ToString();
+        }
+
+        /// <summary>
+        /// 运行一条命令，返回退出码与控制台输出
+        /// </summary>
+        static (int code, string output) Run(params string[] args)
+        {
+            int code = 0;
+            string output = Output(() => code = Program.Main(args));
+            return (code, output);
         }
 
         static string LastLine(string output) => output.Trim().Split('\n').Last().Trim();
@@ -305,20 +316,13 @@ namespace AsposeTools.Tests
         {
             IAsposeLib lib = new CAsTools();
             Assert.Equal(0, lib.SetLicense("no key"));
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
+            string output = Output(() =>
             {
                 Assert.Equal(-1, lib.FileToPdf(Sample("sample.docx"), F("out.pdf"), ""));
                 Assert.Equal(-1, lib.FileToWord(Sample("sample.docx"), F("out.docx"), "", ""));
                 Assert.Equal(1, lib.GetPageCount(Sample("sample.docx"), ""));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Equal("3", LastLine(output.ToString()));
+            });
+            Assert.Equal("3", LastLine(output));
             Assert.False(File.Exists(F("out.pdf")) || File.Exists(F("out.docx")));
         }
 
