@@ -98,6 +98,7 @@ namespace AsposeTools
                 Aspose.Words.Document doc = new Aspose.Words.Document(sInFile);
                 doc.Save(msTemp, options);
                 msTemp.Flush();
+                msTemp.Position = 0;
                 Aspose.Pdf.Document pdfDoc = new Aspose.Pdf.Document(msTemp);
                 CToolPdf.Split(pdfDoc, sOutFile, pageRange, sInFile, "");
                 msTemp.Close();
@@ -157,6 +158,7 @@ namespace AsposeTools
                     {
                         MemoryStream ms = new MemoryStream();
                         workbook.Save(ms, options);
+                        ms.Position = 0;
                         Aspose.Pdf.Document doc = new Aspose.Pdf.Document(ms);
                         pdfResult.Pages.Add(doc.Pages);
                     }
@@ -249,11 +251,18 @@ namespace AsposeTools
                 Console.WriteLine(string.Format("转换失败：{0}{1}", e.Message, e.StackTrace));
                 result = 0;
             }
-            foreach (string subFile in subFileList)
+            try
             {
-                File.Delete(subFile);
+                foreach (string subFile in subFileList)
+                {
+                    File.Delete(subFile);
+                }
+                Directory.Delete(temp, true);
             }
-            Directory.Delete(temp);
+            catch (System.Exception e)
+            {
+                Console.WriteLine(string.Format("删除临时文件失败：{0}", e.Message));
+            }
             return result;
         }
 
@@ -365,6 +374,7 @@ namespace AsposeTools
                         MemoryStream ms = new MemoryStream();
                         int[] slides = new int[] { page };
                         pre.Save(ms, slides, Aspose.Slides.Export.SaveFormat.Pdf);
+                        ms.Position = 0;
                         pdfDoc.Pages.Add(new Aspose.Pdf.Document(ms).Pages);
                     }
                     catch

@@ -74,6 +74,7 @@ namespace AsposeTools
                         document.FreeMemory();
                         document.Dispose();
                     }
+                    pdfMemoryStream.Position = 0;
                     if (presentation == null)
                     {
                         presentation = new Presentation(pdfMemoryStream);
@@ -131,9 +132,11 @@ namespace AsposeTools
                 word2pdfOptions.TextCompression = Aspose.Words.Saving.PdfTextCompression.None;
                 word2pdfOptions.SaveFormat = Aspose.Words.SaveFormat.Pdf;
                 MemoryStream msTemp2 = new MemoryStream();
+                msTemp.Position = 0;
                 Aspose.Words.Document doc = new Aspose.Words.Document(msTemp);
                 doc.Save(msTemp2, word2pdfOptions);
                 msTemp2.Flush();
+                msTemp2.Position = 0;
                 Document pdfDoc = new Document(msTemp2);
 
                 pdfDoc.Save(stream, Aspose.Pdf.SaveFormat.Pptx);

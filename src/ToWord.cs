@@ -123,6 +123,7 @@ namespace AsposeTools
                     MemoryStream msTemp = new MemoryStream();
                     tempDoc.Save(msTemp, options);
                     tempDoc.FreeMemory();
+                    msTemp.Position = 0;
 
                     Aspose.Words.Document docTemp = new Aspose.Words.Document(msTemp);
                     wordDocument.AppendDocument(docTemp, ImportFormatMode.KeepSourceFormatting);

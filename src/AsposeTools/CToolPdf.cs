@@ -226,11 +226,18 @@ class CToolPdf
             intResult = 0;
         }
 
-        foreach(var ft in fileList)
+        try
         {
-            File.Delete(ft);
+            foreach(var ft in fileList)
+            {
+                File.Delete(ft);
+            }
+            Directory.Delete(dir, true);
         }
-        Directory.Delete(dir);
+        catch (Exception e)
+        {
+            Console.WriteLine(string.Format("删除临时文件失败：{0}", e.Message));
+        }
         
         return intResult;
     }
@@ -376,12 +383,14 @@ class CToolPdf
         try
         {
             Document doctonew = new Document();
+            List<Document> docs = new List<Document>();
             foreach (string filePath in fileList)
             {
                 string[] items = filePath.Split('|');
                 string pdfFile = items[0];
                 string pwd = items.Length > 1 ? items[1] : "";
                 Document doc = new Document(pdfFile, string.IsNullOrEmpty(pwd) ? "" : pwd);
+                docs.Add(doc);
 
                 List<int> pageids = Util.ParsePage((items.Length > 2 ? items[2] : ""), doc.Pages.Count, pdfFile, "");
 
@@ -404,6 +413,10 @@ class CToolPdf
             doctonew.Save(outFile);
             doctonew.FreeMemory();
             doctonew.Dispose();
+            foreach (Document doc in docs)
+            {
+                doc.Dispose();
+            }
             return 1;
         }
         catch (System.Exception e)

@@ -62,6 +62,7 @@ class ToExcel
                     newPdfDoc.Pages.Add(pdfDoc.Pages[i]);
 
                     newPdfDoc.Save(str, saveOpt1);//将特定excel转换为workbook                 
+                    str.Position = 0;
                     Aspose.Cells.Workbook succeedbook = new Aspose.Cells.Workbook(str);
                     newWb.Worksheets.Add(i.ToString()).Copy(succeedbook.Worksheets[0]);
                     succeedbook.Dispose();
@@ -80,6 +81,7 @@ class ToExcel
                     }
                     else
                     {
+                        str.Position = 0;
                         Aspose.Cells.Workbook succeedbook = new Aspose.Cells.Workbook(str);
                         newWb.Worksheets.Add(i.ToString()).Copy(succeedbook.Worksheets[0]);
                         succeedbook.Dispose();
@@ -143,6 +145,7 @@ class ToExcel
                 new Aspose.Words.Document(tempFile1).Save(memstreamPDF, options1);
 
                 memstreamPDF.Flush();
+                memstreamPDF.Position = 0;
 
                 Aspose.Pdf.Document doc = new Aspose.Pdf.Document(memstreamPDF);
                 doc.Save(stream, Aspose.Pdf.SaveFormat.Excel);

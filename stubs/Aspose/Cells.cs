@@ -92,8 +92,7 @@ namespace Aspose.Cells
 
         public Workbook(Stream stream)
         {
-            stream.Position = 0;
-            Read(stream);
+            Read(StandIn.Rest(stream));
         }
 
         /// <summary>

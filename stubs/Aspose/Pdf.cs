@@ -224,7 +224,7 @@ namespace Aspose.Pdf
         {
         }
 
-        public Document(Stream stream) : this(ReadAll(stream), "")
+        public Document(Stream stream) : this(StandIn.Rest(stream).ToArray(), "")
         {
         }
 
@@ -234,14 +234,6 @@ namespace Aspose.Pdf
             Password = password ?? "";
             Pdf = PdfReader.Open(new MemoryStream(data), Password, PdfDocumentOpenMode.Modify);
             Pages = new PageCollection(this);
-        }
-
-        static byte[] ReadAll(Stream stream)
-        {
-            var ms = new MemoryStream();
-            stream.Position = 0;
-            stream.CopyTo(ms);
-            return ms.ToArray();
         }
 
         /// <summary>

@@ -72,8 +72,7 @@ namespace Aspose.Slides
 
         public Presentation(Stream stream)
         {
-            stream.Position = 0;
-            Read(stream);
+            Read(StandIn.Rest(stream));
         }
 
         /// <summary>

@@ -18,5 +18,16 @@ namespace Aspose
             }
             return File.OpenRead(path);
         }
+
+        /// <summary>
+        /// 从流的当前位置读起：取出余下的内容
+        /// </summary>
+        internal static MemoryStream Rest(Stream stream)
+        {
+            var rest = new MemoryStream();
+            stream.CopyTo(rest);
+            rest.Position = 0;
+            return rest;
+        }
     }
 }

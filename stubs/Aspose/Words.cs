@@ -58,8 +58,7 @@ namespace Aspose.Words
 
         public Document(Stream stream)
         {
-            stream.Position = 0;
-            Read(stream);
+            Read(StandIn.Rest(stream));
         }
 
         /// <summary>
