@@ -51,17 +51,17 @@ class CToolCAD
             CadImage cadImage = (CadImage)Aspose.CAD.Image.Load(files);
             
             //设置字体避免乱字
-            var enumrator = ((NonGenericList)cadImage.Styles).GetEnumerator();
-            while (enumrator.MoveNext())
+            var enumerator = ((NonGenericList)cadImage.Styles).GetEnumerator();
+            while (enumerator.MoveNext())
             {
-                ((Aspose.CAD.FileFormats.Cad.CadTables.CadStyleTableObject)(enumrator.Current)).PrimaryFontName = "Arial";
+                ((Aspose.CAD.FileFormats.Cad.CadTables.CadStyleTableObject)(enumerator.Current)).PrimaryFontName = "Arial";
             }
 
             CadRasterizationOptions cadRasterOpt = new CadRasterizationOptions();
             SetOptions(ref cadRasterOpt, backColor, bObjColor, width, height);
-            var sbxStreamWithPdfOptions = new PdfOptions();
-            sbxStreamWithPdfOptions.VectorRasterizationOptions = cadRasterOpt;
-            cadImage.Save(outFile, sbxStreamWithPdfOptions);
+            var pdfOptions = new PdfOptions();
+            pdfOptions.VectorRasterizationOptions = cadRasterOpt;
+            cadImage.Save(outFile, pdfOptions);
             return 1;
         }
         catch (Exception e)

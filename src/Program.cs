@@ -109,8 +109,8 @@ namespace AsposeTools
                 // 文件转为 ppt -🌹
                 else if (args.Length > 4 && flag == "file2ppt")
                 {
-                    ToPpt toExcel = new ToPpt(args[1], args[2], args[3], args[4]);
-                    result = toExcel.intResult;
+                    ToPpt toPpt = new ToPpt(args[1], args[2], args[3], args[4]);
+                    result = toPpt.intResult;
                 }
                 // 图片添加到PDF中 
                 else if (args.Length > 2 && flag == "imageaddtopdf")

@@ -18,7 +18,7 @@ class ToExcel
         string ext = Path.GetExtension(files).ToLower();
         if (ext == ".pdf")
         {
-            intResult = PdfToExccel(files, outFile, pageRange, filePwd);
+            intResult = PdfToExcel(files, outFile, pageRange, filePwd);
         }
     }
 
@@ -26,7 +26,7 @@ class ToExcel
     /// pdf转换为excel
     /// </summary>
     /// <returns></returns>
-    public static int PdfToExccel(string files, string outFile, string pageRange, string filePwd)
+    public static int PdfToExcel(string files, string outFile, string pageRange, string filePwd)
     {
         try
         {
@@ -123,9 +123,9 @@ class ToExcel
             newPdfDoc.Save(file);
 
             GC.Collect();
-            ToWord topdf = new ToWord(file, tempFile1, "1", "");
+            ToWord toWord = new ToWord(file, tempFile1, "1", "");
             bool bIsSucceed = false;
-            if(topdf.intResult != 0)
+            if(toWord.intResult != 0)
             { bIsSucceed = true; }
             if (bIsSucceed)
             {

@@ -139,7 +139,7 @@ namespace AsposeTools
                 options.OnePagePerSheet = true;
                 options.OptimizationType = PdfOptimizationType.Standard;
                 options.AllColumnsInOnePagePerSheet = true;
-                int visableIndex = 0;
+                int visibleIndex = 0;
                 for (int i = 1; i < sheetCount; i++)
                 {
                     workbook.Worksheets[i].IsVisible = false;
@@ -149,11 +149,11 @@ namespace AsposeTools
                 {
                     int sheetIndex = page - 1;
                     workbook.Worksheets[sheetIndex].IsVisible = true;
-                    if (visableIndex > -1 && visableIndex != sheetIndex)
+                    if (visibleIndex > -1 && visibleIndex != sheetIndex)
                     {
-                        workbook.Worksheets[visableIndex].IsVisible = false;
+                        workbook.Worksheets[visibleIndex].IsVisible = false;
                     }
-                    visableIndex = sheetIndex;
+                    visibleIndex = sheetIndex;
                     try
                     {
                         MemoryStream ms = new MemoryStream();

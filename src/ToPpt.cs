@@ -41,12 +41,12 @@ namespace AsposeTools
         {
             try
             {
-                Document pdfDociment = new Document(files, string.IsNullOrEmpty(filePwd) ? "" : filePwd);
-                List<int> listPage = Util.ParsePage(pageRange, pdfDociment.Pages.Count, files, filePwd);
+                Document pdfDocument = new Document(files, string.IsNullOrEmpty(filePwd) ? "" : filePwd);
+                List<int> listPage = Util.ParsePage(pageRange, pdfDocument.Pages.Count, files, filePwd);
                 if (listPage == null || listPage.Count < 1)
                 {
                     listPage = new List<int>();
-                    for (int i = 1; i <= pdfDociment.Pages.Count; i++)
+                    for (int i = 1; i <= pdfDocument.Pages.Count; i++)
                     {
                         listPage.Add(i);
                     }
@@ -58,7 +58,7 @@ namespace AsposeTools
                     Document document = new Document();
                     try
                     {
-                        document.Pages.Add(pdfDociment.Pages[listPage[i]]);
+                        document.Pages.Add(pdfDocument.Pages[listPage[i]]);
                         document.Save(pdfMemoryStream, Aspose.Pdf.SaveFormat.Pptx);
                         document.FreeMemory();
                         document.Dispose();
@@ -66,7 +66,7 @@ namespace AsposeTools
                     catch (Exception exp)
                     {
                         Console.WriteLine(string.Format("{0}页转换失败：{1}", listPage[i], exp.Message));
-                        if (!todoctoppt(pdfDociment.Pages[listPage[i]], pdfMemoryStream))
+                        if (!todoctoppt(pdfDocument.Pages[listPage[i]], pdfMemoryStream))
                         {
                             document.Pages.Add();
                             document.Save(pdfMemoryStream, Aspose.Pdf.SaveFormat.Pptx);
@@ -92,8 +92,8 @@ namespace AsposeTools
                 }
                 presentation.Save(outFile, Path.GetExtension(outFile) == ".pptx" ? Aspose.Slides.Export.SaveFormat.Pptx : Aspose.Slides.Export.SaveFormat.Ppt);
                 presentation.Dispose();
-                pdfDociment.FreeMemory();
-                pdfDociment.Dispose();
+                pdfDocument.FreeMemory();
+                pdfDocument.Dispose();
                 return 1;
             }
             catch (System.Exception e)
