@@ -51,7 +51,7 @@ class CToolCAD
             CadImage cadImage = (CadImage)Aspose.CAD.Image.Load(files);
             
             //设置字体避免乱字
-            var enumerator = ((NonGenericList)cadImage.Styles).GetEnumerator();
+            var enumerator = cadImage.Styles.GetEnumerator();
             while (enumerator.MoveNext())
             {
                 ((Aspose.CAD.FileFormats.Cad.CadTables.CadStyleTableObject)(enumerator.Current)).PrimaryFontName = "Arial";

@@ -85,7 +85,6 @@ class CToolPdf
             TextStamp textStamp = null;
             if (!string.IsNullOrEmpty(waterTxt) && waterPageNum > 0)
             {
-                textStamp = null;
                 textStamp = new TextStamp(new FormattedText(waterTxt, System.Drawing.Color.Blue, System.Drawing.Color.Transparent, Aspose.Pdf.Facades.FontStyle.Helvetica, Aspose.Pdf.Facades.EncodingType.Identity_h, true, 50));
                 textStamp.Opacity = 0.5;
                 textStamp.RotateAngle = 45;

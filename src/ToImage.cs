@@ -77,8 +77,6 @@ class ToImage
                 }
                 else if (SaveExt.ToLower() == "png")
                 {
-                    int w = (int)(pdfDoc.Pages[i].GetPageRect(false).Width);
-                    int h = (int)(pdfDoc.Pages[i].GetPageRect(false).Height);
                     fileSave = file + ".png";
                     var pngDevice = new PngDevice(resolution);
                     pngDevice.Process(pdfDoc.Pages[i], fileSave);

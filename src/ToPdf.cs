@@ -322,7 +322,6 @@ namespace AsposeTools
 
                 string stmp = string.Format("{0}\\{1}.pdf", temp, System.Guid.NewGuid());
                 doc.Save(stmp);
-                doc.Save(stmp);
                 doc.FreeMemory();
                 doc.Dispose();
 

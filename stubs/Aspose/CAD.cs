@@ -33,13 +33,6 @@ namespace Aspose.CAD
         public static Color FromArgb(int r, int g, int b) => new Color { R = r, G = g, B = b };
     }
 
-    public class NonGenericList : IEnumerable
-    {
-        internal readonly ArrayList Items = new ArrayList();
-
-        public IEnumerator GetEnumerator() => Items.GetEnumerator();
-    }
-
     public abstract class Image
     {
         /// <summary>
@@ -247,8 +240,11 @@ namespace Aspose.CAD.FileFormats.Cad.CadTables
     /// <summary>
     /// STYLE 表的各项
     /// </summary>
-    public class CadStylesList : NonGenericList
+    public class CadStylesList : IEnumerable
     {
+        internal readonly ArrayList Items = new ArrayList();
+
+        public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
     public class CadStyleTableObject

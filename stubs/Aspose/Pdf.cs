@@ -150,9 +150,6 @@ namespace Aspose.Pdf
         {
             LLX = llx; LLY = lly; URX = urx; URY = ury;
         }
-
-        public double Width => URX - LLX;
-        public double Height => URY - LLY;
     }
 
     public class MarginInfo
@@ -451,13 +448,6 @@ namespace Aspose.Pdf
         {
             PdfPage.Width = XUnit.FromPoint(width);
             PdfPage.Height = XUnit.FromPoint(height);
-        }
-
-        public Rectangle GetPageRect(bool considerRotation)
-        {
-            bool turned = considerRotation && PdfPage.Rotate % 180 != 0;
-            double width = PdfPage.Width.Point, height = PdfPage.Height.Point;
-            return turned ? new Rectangle(0, 0, height, width) : new Rectangle(0, 0, width, height);
         }
 
         public void FreeMemory()

@@ -34,8 +34,8 @@ namespace Aspose.Pdf.Devices
         public void Process(Page page, string file)
         {
             double scale = resolution.Value / 72.0;
-            Rectangle rect = page.GetPageRect(false);
-            using (var bitmap = new Bitmap((int)(rect.Width * scale), (int)(rect.Height * scale), PixelFormat.Format24bppRgb))
+            double width = page.PdfPage.Width.Point, height = page.PdfPage.Height.Point;
+            using (var bitmap = new Bitmap((int)(width * scale), (int)(height * scale), PixelFormat.Format24bppRgb))
             {
                 bitmap.SetResolution(resolution.Value, resolution.Value);
                 using (Graphics g = Graphics.FromImage(bitmap))
@@ -46,7 +46,7 @@ namespace Aspose.Pdf.Devices
                         double size = word.Letters[0].PointSize;
                         using (var font = new Font(FontResolver.FamilyName, (float)(size * scale), GraphicsUnit.Pixel))
                         {
-                            g.DrawString(word.Text, font, Brushes.Black, (float)(word.BoundingBox.Left * scale), (float)((rect.Height - word.BoundingBox.Bottom - size) * scale));
+                            g.DrawString(word.Text, font, Brushes.Black, (float)(word.BoundingBox.Left * scale), (float)((height - word.BoundingBox.Bottom - size) * scale));
                         }
                     }
                 }
