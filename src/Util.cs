@@ -28,7 +28,7 @@ namespace AsposeTools
             {
                 return null;
             }
-            string strTemp = "2147483647";
+            string strTemp = int.MaxValue.ToString();
             if (pageSet.IndexOf(strTemp) >= 0)
             {
                 CToolPage.GetPageCount(fileName, pwd, false);
